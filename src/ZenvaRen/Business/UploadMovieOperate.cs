@@ -669,7 +669,6 @@ namespace ZenvaRen.Business
                     textWriter.WriteEndElement();
                 }
 
-                textWriter.WriteEndElement();
                 textWriter.WriteFullEndElement();
                 textWriter.Close();
             }
