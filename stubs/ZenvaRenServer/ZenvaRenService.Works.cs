@@ -443,17 +443,18 @@ namespace ZenvaRenServer
                     ["name"] = film["name"], ["score"] = film["score"], ["author"] = film["author"], ["actors"] = film["actors"],
                     ["tags"] = film["tag"], ["region"] = film["region"], ["pubday"] = film["pubday"], ["coverimg"] = film["imgurl"],
                 },
-                ["ingmsg"] = new JArray(doing.Select(w => new JObject
+                // 读取方按序号取一个 ingmsg / okmsg 里的各项
+                ["ingmsg"] = new JObject { ["item"] = new JArray(doing.Select(w => new JObject
                 {
                     ["ingid"] = w.Record["workid"], ["nickname"] = UserById(w.Owner)["nickname"], ["avatar"] = UserById(w.Owner)["avatar"],
                     ["update_time"] = w.Record["update_time"], ["percent"] = w.Record["progress"],
-                })),
-                ["okmsg"] = new JArray(online.Select(w => new JObject
+                })) },
+                ["okmsg"] = new JObject { ["item"] = new JArray(online.Select(w => new JObject
                 {
                     ["okid"] = w.Record["workid"], ["movie_id"] = w.Record["movie_id"], ["userid"] = w.Owner, ["nickname"] = UserById(w.Owner)["nickname"],
                     ["coverimg"] = w.Record["firstpage_url"], ["workname"] = w.Record["title"], ["worksubname"] = w.Record["sub_title"],
                     ["workscore"] = w.Record["movie_score"], ["workscorenum"] = w.Grades.Count,
-                })),
+                })) },
             });
         }
 
