@@ -336,7 +336,8 @@ namespace ZenvaRenServer
         private object MovieShowList(NameValueCollection form)
         {
             string basetime = form["Basetime"] ?? "";
-            List<Work> movies = Movies().Where(w => string.CompareOrdinal((string)w.Record["online_time"], basetime) > 0).Reverse().ToList();
+            List<Work> movies = Movies().Where(w => string.CompareOrdinal((string)w.Record["online_time"], basetime) > 0)
+                .Reverse().OrderByDescending(w => (string)w.Record["online_time"]).ToList();
             return movies.Count == 0 ? MovieMessage("没有新的映画") : Content(new JObject { ["movies"] = new JArray(movies.Select(MovieShowItem)) });
         }
 

@@ -411,19 +411,14 @@ namespace ZenvaRenServer
             {
                 return Fail("昵称已被使用");
             }
-            JObject user = new JObject { ["userid"] = (++lastUserId).ToString(), ["email"] = form["email"], ["pwd"] = form["pwd"], ["nickname"] = form["nickname"] };
-            foreach (JProperty field in data["users"][0])
+            string userid = (++lastUserId).ToString();
+            users.Add(new JObject
             {
-                if (user[field.Name] == null)
-                {
-                    user[field.Name] = field.Name == "role" ? "user" : field.Name == "level" ? "1" : field.Name == "nextexp" ? "100" : field.Name == "feeling" || field.Name == "avatar" ? "" : "0";
-                }
-            }
-            if (files.Count > 0)
-            {
-                user["avatar"] = "avatar/" + user["userid"] + "/" + files[0].Key;
-            }
-            users.Add(user);
+                ["userid"] = userid, ["email"] = form["email"], ["pwd"] = form["pwd"], ["nickname"] = form["nickname"], ["feeling"] = "",
+                ["avatar"] = files.Count > 0 ? "avatar/" + userid + "/" + files[0].Key : "", ["role"] = "user", ["vip"] = "0", ["level"] = "1",
+                ["lvexp"] = "0", ["currexp"] = "0", ["nextexp"] = "100", ["gold"] = "0", ["beplayed"] = "0", ["belike"] = "0", ["fans"] = "0",
+                ["follow"] = "0", ["newmsg_count"] = "0",
+            });
             return Ok();
         }
 
