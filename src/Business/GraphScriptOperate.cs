@@ -65,7 +65,7 @@ namespace ZenvaRen.Business
                 //保存备份文件
                 TimeSpan useSeconds = (DateTime.Now - lastBackUpTime);
 
-                if (Convert.ToInt32(useSeconds.Minutes) >= 1)
+                if (useSeconds.TotalMinutes >= 1)
                 {
                     //获取配置文件信息
                     Dictionary<string, string> graphInfoDicNew = GetScriptInfo(scriptFilePath, false);

@@ -10,12 +10,12 @@ namespace ThoughtWorks.QRCode.Codec
     {
         public enum ENCODE_MODE { BYTE }
 
-        public enum ERROR_CORRECTION { L, M, Q, H }
+        public enum ERROR_CORRECTION { M }
 
         public ENCODE_MODE QRCodeEncodeMode { get; set; }
-        public int QRCodeScale { get; set; } = 4;
-        public int QRCodeVersion { get; set; } = 7;
-        public ERROR_CORRECTION QRCodeErrorCorrect { get; set; } = ERROR_CORRECTION.M;
+        public int QRCodeScale { get; set; }
+        public int QRCodeVersion { get; set; }
+        public ERROR_CORRECTION QRCodeErrorCorrect { get; set; }
 
         public Bitmap Encode(string content)
         {

@@ -1,6 +1,7 @@
-// Stand-in for the ZenvaRen web service, which cannot be had here (contract: SERVICE.md of the project).
+// Stand-in for the ZenvaRen web service, which cannot be had here.
 // It answers the library's form posts with the JSON fields its readers look up, keeping users, tokens,
-// mailed codes, QR keys and works in memory; ServerData.json holds what the real service reads from its store.
+// mailed codes, QR keys and works in memory; ServerData.json, built into it, holds what the real
+// service reads from its store.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -112,6 +112,11 @@ namespace ZenvaRen.Business.Tests
             File.Delete(backupPath);
             GraphScriptOperate.SaveGraphEditorScript(pages, ScriptPath, ref lastBackUpTime);
             Assert.False(File.Exists(backupPath));
+
+            // 一小时前备份过：按总分钟数计，再备份
+            lastBackUpTime = DateTime.Now.AddMinutes(-60);
+            GraphScriptOperate.SaveGraphEditorScript(pages, ScriptPath, ref lastBackUpTime);
+            Assert.True(File.Exists(backupPath));
         }
 
         [Fact]

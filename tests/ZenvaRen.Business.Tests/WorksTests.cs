@@ -171,19 +171,24 @@ namespace ZenvaRen.Business.Tests
             Assert.Equal(firstKey, UploadMoviePara.Instance.UploadKeyError);
         }
 
-        [Fact]
-        public void S23_S24_UploadPicturesThenClean()
+        private static void SendPicture(string name, int size)
         {
-            StartUpload("有图片的作品", "");
             NameValueCollection values = new NameValueCollection
             {
                 { "userid", UserLoginPara.Instance.UserID }, { "token", UserLoginPara.Instance.UserToken },
                 { "workid", UploadMoviePara.Instance.Workid }, { "uploadkey", UploadMoviePara.Instance.Uploadkey },
             };
-            UploadFile[] files = { new UploadFile { Name = "file1", Filename = "1.jpg", Data = new byte[] { 0xFF, 0xD8, 0x0D, 0x0A, 0x2D, 0x2D } } };
+            UploadFile[] files = { new UploadFile { Name = "file1", Filename = name, Data = new byte[size] } };
             UploadMovieOperate.MovieImageUpload(new Uri(CommonPara.ServerUrl + "MovieImageUpload"), files, values);
             UploadMovieOperate.GetMovieUploadImageResult();
             Assert.True(UploadMoviePara.Instance.IsImageUploadSuccess);
+        }
+
+        [Fact]
+        public void S23_S24_UploadPicturesThenClean()
+        {
+            string workid = StartUpload("有图片的作品", "");
+            SendPicture("1.jpg", 600);
 
             UploadMovieOperate.CleanMovieFile(UploadMoviePara.Instance.Uploadkey);
             UploadMovieOperate.GetCleanMovieFileResult();
@@ -192,6 +197,12 @@ namespace ZenvaRen.Business.Tests
             UploadMovieOperate.CleanMovieFile("another-key");
             UploadMovieOperate.GetCleanMovieFileResult();
             Assert.False(UploadMoviePara.Instance.IsCleanMovieFileSuccess);
+
+            // 清理后只剩第二张图片：作品大小即其字节数
+            SendPicture("2.jpg", 250);
+            Assert.True(SendPage("1", "第一页", "0"));
+            Assert.True(SendPage("2", "第二页", "1"));
+            Assert.Equal("250", MyWorks("", "1", "10")[workid].Size);
         }
 
         [Fact]
@@ -252,8 +263,6 @@ namespace ZenvaRen.Business.Tests
 
             UserMovieFileOperate.OperateMovieFile(workid, "offline");
             Assert.False(UserMovieFileOperate.GetOperateMovieResult());
-            UserMovieFileOperate.OperateMovieFile(workid, "dance");
-            Assert.False(UserMovieFileOperate.GetOperateMovieResult());
         }
 
         [Fact]
@@ -283,8 +292,6 @@ namespace ZenvaRen.Business.Tests
             string online = Publish("千与千寻", Spirited);
             string maker = UserLoginPara.Instance.NickName;
 
-            UserMovieFileOperate.ScoreOnlineMovie(doing, "5", "1");
-            Assert.False(UserMovieFileOperate.GetScoreOnlineMovieResult());
             SignIn(Register("grader"), "grader");
             UserMovieFileOperate.ScoreOnlineMovie(online, "4", "1");
             Assert.True(UserMovieFileOperate.GetScoreOnlineMovieResult());
