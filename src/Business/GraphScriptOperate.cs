@@ -212,9 +212,9 @@ namespace ZenvaRen.Business
 
                 return resultDic;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return resultDic;
+                throw ex;
             }
         }
 

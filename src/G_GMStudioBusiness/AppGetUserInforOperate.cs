@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Net;
 using System.IO;
+using System.Web;
 using ZenvaRen.Common;
 
 namespace ZenvaRen.Business
@@ -27,15 +28,15 @@ namespace ZenvaRen.Business
                 postData += "&v";
                 postData += "=" + CommonPara.InternalVersion.ToString();
                 postData += "&le";
-                postData += "=" + userEmail;
+                postData += "=" + HttpUtility.UrlEncode(userEmail, Encoding.UTF8);
                 postData += "&op";
-                postData += "=" + operatePara;
+                postData += "=" + HttpUtility.UrlEncode(operatePara, Encoding.UTF8);
                 postData += "&ut";
                 postData += "=" + useSecond;
                 postData += "&sys";
                 postData += "=" + CommonPara.OsVersion;
                 postData += "&jd";
-                postData += "=" + jsData;
+                postData += "=" + HttpUtility.UrlEncode(jsData, Encoding.UTF8);
 
                 byte[] postByte = Encoding.UTF8.GetBytes(postData);
                 request.ContentLength = postByte.Length;
@@ -72,7 +73,7 @@ namespace ZenvaRen.Business
                 postData += "&userid";
                 postData += "=" + UserLoginPara.Instance.UserID;
                 postData += "&token";
-                postData += "=" + UserLoginPara.Instance.UserToken;
+                postData += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 postData += "&ip";
                 postData += "=" + loginUserLocationInfor.IpAdress;
                 postData += "&province";

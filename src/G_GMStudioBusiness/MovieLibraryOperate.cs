@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Net;
 using System.IO;
+using System.Web;
 using System.Xml;
 using ZenvaRen.Common;
 
@@ -43,7 +44,7 @@ namespace ZenvaRen.Business
                 postData += "&userid";
                 postData += "=" + UserLoginPara.Instance.UserID;
                 postData += "&token";
-                postData += "=" + UserLoginPara.Instance.UserToken;
+                postData += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 postData += "&workid";
                 postData += "=" + MovieLinkPara.Instance.Workid;
                 postData += "&percent";
@@ -88,7 +89,7 @@ namespace ZenvaRen.Business
                 postData += "&userid";
                 postData += "=" + UserLoginPara.Instance.UserID;
                 postData += "&token";
-                postData += "=" + UserLoginPara.Instance.UserToken;
+                postData += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 postData += "&workid";
                 postData += "=" + MovieLinkPara.Instance.Workid;
 

@@ -39,13 +39,14 @@ namespace ZenvaRen.Business.Tests
         [Fact]
         public void S3_UsageReport()
         {
-            AppGetUserInforOperate.PostCollectUserInfor("s3@zr.test", "open_editor", "42", "{}");
+            AppGetUserInforOperate.PostCollectUserInfor("s3+gm@zr.test", "open_editor", "42", "{\"page\":\"A&B=1+1\"}");
 
             NameValueCollection report = Service.Reports[Service.Reports.Count - 1];
-            Assert.Equal("s3@zr.test", report["le"]);
+            Assert.Equal("s3+gm@zr.test", report["le"]);
             Assert.Equal("open_editor", report["op"]);
             Assert.Equal("42", report["ut"]);
             Assert.Equal(CommonPara.OsVersion, report["sys"]);
+            Assert.Equal("{\"page\":\"A&B=1+1\"}", report["jd"]);
         }
 
         [Fact]

@@ -98,6 +98,17 @@ namespace ZenvaRen.Business.Tests
         }
 
         [Fact]
+        public void L3_CutOffScriptIsNotReadAsComplete()
+        {
+            DateTime lastBackUpTime = DateTime.Now;
+            GraphScriptOperate.SaveGraphEditorScript(new Dictionary<string, string> { { "1.jpg", "第一页" }, { "2.jpg", "第二页" } }, ScriptPath, ref lastBackUpTime);
+            string script = File.ReadAllText(ScriptPath);
+            File.WriteAllText(ScriptPath, script.Substring(0, script.IndexOf("2.jpg")));
+
+            Assert.ThrowsAny<XmlException>(() => GraphScriptOperate.GetScriptInfo(ScriptPath, false));
+        }
+
+        [Fact]
         public void L3_BackupWhenPageEmptyAndLastBackupAMinuteOld()
         {
             Dictionary<string, string> pages = new Dictionary<string, string> { { "1.jpg", "text" }, { "2.jpg", " " } };

@@ -52,7 +52,7 @@ namespace ZenvaRen.Business.Tests
 
         protected static string NewEmail()
         {
-            return "u" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@zr.test";
+            return "u" + Guid.NewGuid().ToString("N").Substring(0, 10) + "+gm@zr.test";
         }
 
         protected static void SignIn(string email, string pwd)

@@ -52,7 +52,7 @@ namespace ZenvaRen.Business.Tests
         {
             string workid = StartUpload(title, dburl);
             Assert.True(SendPage("1", "第一页", "0"));
-            Assert.True(SendPage("2", "第二页", "1"));
+            Assert.True(SendPage("2", "第二页 A&B=1+1", "1"));
             return workid;
         }
 
@@ -150,14 +150,15 @@ namespace ZenvaRen.Business.Tests
             Assert.True(MovieShowPara.Instance.IsGetMovieScriptSuccess);
             Assert.Equal(2, MovieShowPara.Instance.MovieShowScriptDic.Count);
             string[] second = MovieShowOperate.ScriptAllValue(MovieShowPara.Instance.MovieShowScriptDic.Keys.Last());
-            Assert.Equal(new[] { "2", "http://img.zr.test/2.jpg", "第二页" }, second);
+            Assert.Equal(new[] { "2", "http://img.zr.test/2.jpg", "第二页 A&B=1+1" }, second);
             Assert.Equal("online", ReadWork(workid).State);
         }
 
         [Fact]
         public void S22_StartUploadAndKeyOfAnotherWork()
         {
-            string first = StartUpload("第一个", "");
+            string first = StartUpload("猫和老鼠 Tom & Jerry 1+1=2", "");
+            Assert.Equal("猫和老鼠 Tom & Jerry 1+1=2", ReadWork(first).Title);
             string firstKey = UploadMoviePara.Instance.Uploadkey;
             Assert.NotEqual("", firstKey);
             Assert.NotEqual("", UploadMoviePara.Instance.Regcer);
@@ -251,10 +252,10 @@ namespace ZenvaRen.Business.Tests
             Assert.True(UserMovieFileOperate.GetOperateMovieResult());
             Assert.Equal("offline", MyWorks("", "1", "10")[workid].State);
 
-            UserMovieFileOperate.ReplayMovieOfflineReason(workid, "v7", "已经修改了");
+            UserMovieFileOperate.ReplayMovieOfflineReason(workid, "v7", "已经修改了 A&B=1+1");
             Assert.True(UserMovieFileOperate.GetReplayMovieReasonResult());
             UserMovieFileInfor work = MyWorks("", "1", "10")[workid];
-            Assert.Equal("已经修改了", work.CkFeedback);
+            Assert.Equal("已经修改了 A&B=1+1", work.CkFeedback);
             Assert.Equal("v7", work.FbVerifierID);
 
             UserMovieFileOperate.OperateMovieFile(workid, "appeal");
@@ -350,19 +351,19 @@ namespace ZenvaRen.Business.Tests
         [Fact]
         public void S36_S37_ReadAndEditAWork()
         {
-            string workid = CreateWork("原来的名字", Gump);
+            string workid = CreateWork("原来的名字 A&B=1+1", Gump);
             UserMovieFileInfor work = ReadWork(workid);
-            Assert.Equal("原来的名字", work.Title);
+            Assert.Equal("原来的名字 A&B=1+1", work.Title);
             Assert.Equal(Gump, work.DbUrl);
             Assert.Equal("1292720", work.DbID);
 
             work.FilmName = "新的名字";
-            work.Intro = "简介";
+            work.Intro = "简介 100% A&B";
             UserMovieFileOperate.UpdateEditMovieInfor(work);
             Assert.True(UserMovieFileOperate.GetUpdateEditMovieInforResult());
             work = ReadWork(workid);
             Assert.Equal("新的名字", work.Title);
-            Assert.Equal("简介", work.Intro);
+            Assert.Equal("简介 100% A&B", work.Intro);
 
             Assert.Null(ReadWork("no-such-work"));
         }

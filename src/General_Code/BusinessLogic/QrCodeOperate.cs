@@ -272,7 +272,7 @@ namespace ZenvaRen.Business
                 s = s + "&userid";
                 s = s + "=" + UserLoginPara.Instance.UserID;
                 s = s + "&token";
-                string str2 = s + "=" + UserLoginPara.Instance.UserToken;
+                string str2 = s + "=" + System.Web.HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 byte[] bytes = Encoding.UTF8.GetBytes(str2);
                 request.ContentLength = bytes.Length;
                 Stream requestStream = request.GetRequestStream();
@@ -335,7 +335,7 @@ namespace ZenvaRen.Business
                 s = s + "&userid";
                 s = s + "=" + UserLoginPara.Instance.UserID;
                 s = s + "&token";
-                string str2 = s + "=" + UserLoginPara.Instance.UserToken;
+                string str2 = s + "=" + System.Web.HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 byte[] bytes = Encoding.UTF8.GetBytes(str2);
                 request.ContentLength = bytes.Length;
                 Stream requestStream = request.GetRequestStream();

@@ -6,6 +6,7 @@ using System.Net;
 using System.Data;
 using System.Web.UI;
 using System.IO;
+using System.Web;
 
 using ZenvaRen.Common;
 
@@ -62,7 +63,7 @@ namespace ZenvaRen.Business
                 strUrl += "&userid";
                 strUrl += "=" + UserLoginPara.Instance.UserID;
                 strUrl += "&token";
-                strUrl += "=" + UserLoginPara.Instance.UserToken;
+                strUrl += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 strUrl += "&state";
                 strUrl += "=" + UserMovieFilePara.Instance.PostState;
                 strUrl += "&page";
@@ -287,33 +288,33 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&userid";
                 strCreatMovie += "=" + UserLoginPara.Instance.UserID;
                 strCreatMovie += "&token";
-                strCreatMovie += "=" + UserLoginPara.Instance.UserToken;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 strCreatMovie += "&movie_name";
-                strCreatMovie += "=" + userCreatmovieInfor.FilmName;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.FilmName, Encoding.UTF8);
                 strCreatMovie += "&movie_direct";
-                strCreatMovie += "=" + userCreatmovieInfor.Author;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.Author, Encoding.UTF8);
                 strCreatMovie += "&movie_actor";
-                strCreatMovie += "=" + userCreatmovieInfor.Actor;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.Actor, Encoding.UTF8);
                 strCreatMovie += "&movie_score";
-                strCreatMovie += "=" + userCreatmovieInfor.Score;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.Score, Encoding.UTF8);
                 strCreatMovie += "&movie_time";
-                strCreatMovie += "=" + userCreatmovieInfor.ShowTime;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.ShowTime, Encoding.UTF8);
                 strCreatMovie += "&movie_countory";
-                strCreatMovie += "=" + userCreatmovieInfor.Zone;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.Zone, Encoding.UTF8);
                 strCreatMovie += "&subtitle";
-                strCreatMovie += "=" + userCreatmovieInfor.SubTitle;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.SubTitle, Encoding.UTF8);
                 strCreatMovie += "&movie_bza";
-                strCreatMovie += "=" + userCreatmovieInfor.EditorNote;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.EditorNote, Encoding.UTF8);
                 strCreatMovie += "&movie_intro";
-                strCreatMovie += "=" + userCreatmovieInfor.Intro;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.Intro, Encoding.UTF8);
                 strCreatMovie += "&movie_type";
-                strCreatMovie += "=" + userCreatmovieInfor.Tags;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.Tags, Encoding.UTF8);
                 strCreatMovie += "&movie_istv";
-                strCreatMovie += "=" + userCreatmovieInfor.TvType;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.TvType, Encoding.UTF8);
                 strCreatMovie += "&movie_snum";
-                strCreatMovie += "=" + userCreatmovieInfor.TvSnum;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.TvSnum, Encoding.UTF8);
                 strCreatMovie += "&movie_enum";
-                strCreatMovie += "=" + userCreatmovieInfor.TvEnum;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.TvEnum, Encoding.UTF8);
                 strCreatMovie += "&bpic_md5";
                 strCreatMovie += "=" + userCreatmovieInfor.BpicMD5;
                 strCreatMovie += "&spic_md5";
@@ -321,7 +322,7 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&fpic_md5";
                 strCreatMovie += "=" + userCreatmovieInfor.FirstPageMD5;
                 strCreatMovie += "&dburl";
-                strCreatMovie += "=" + userCreatmovieInfor.DbUrl;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.DbUrl, Encoding.UTF8);
 
                 byte[] bytePost = System.Text.Encoding.UTF8.GetBytes(strCreatMovie);
                 request.ContentLength = bytePost.Length;
@@ -391,7 +392,7 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&userid";
                 strCreatMovie += "=" + UserLoginPara.Instance.UserID;
                 strCreatMovie += "&token";
-                strCreatMovie += "=" + UserLoginPara.Instance.UserToken;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 strCreatMovie += "&workid";
                 strCreatMovie += "=" + movieWorkId;
                 strCreatMovie += "&operate";
@@ -465,11 +466,11 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&userid";
                 strCreatMovie += "=" + UserLoginPara.Instance.UserID;
                 strCreatMovie += "&token";
-                strCreatMovie += "=" + UserLoginPara.Instance.UserToken;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 strCreatMovie += "&workid";
                 strCreatMovie += "=" + replayWorkId;
                 strCreatMovie += "&msg";
-                strCreatMovie += "=" + replayInfor;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(replayInfor, Encoding.UTF8);
 
                 byte[] bytePost = System.Text.Encoding.UTF8.GetBytes(strCreatMovie);
                 request.ContentLength = bytePost.Length;
@@ -536,9 +537,9 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&userid";
                 strCreatMovie += "=" + UserLoginPara.Instance.UserID;
                 strCreatMovie += "&token";
-                strCreatMovie += "=" + UserLoginPara.Instance.UserToken;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 strCreatMovie += "&keywords";
-                strCreatMovie += "=" + DbSearchPara.Instance.PostKeyWord;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(DbSearchPara.Instance.PostKeyWord, Encoding.UTF8);
                 strCreatMovie += "&page";
                 strCreatMovie += "=" + DbSearchPara.Instance.PostPageNum;
                 strCreatMovie += "&limit";
@@ -646,9 +647,9 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&userid";
                 strCreatMovie += "=" + UserLoginPara.Instance.UserID;
                 strCreatMovie += "&token";
-                strCreatMovie += "=" + UserLoginPara.Instance.UserToken;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 strCreatMovie += "&dburl";
-                strCreatMovie += "=" + DbSearchPara.Instance.PostDbUrl;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(DbSearchPara.Instance.PostDbUrl, Encoding.UTF8);
 
                 byte[] bytePost = System.Text.Encoding.UTF8.GetBytes(strCreatMovie);
                 request.ContentLength = bytePost.Length;
@@ -821,7 +822,7 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&userid";
                 strCreatMovie += "=" + UserLoginPara.Instance.UserID;
                 strCreatMovie += "&token";
-                strCreatMovie += "=" + UserLoginPara.Instance.UserToken;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 strCreatMovie += "&workid";
                 strCreatMovie += "=" + movieWorkId;
                 strCreatMovie += "&grade";
@@ -894,7 +895,7 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&userid";
                 strCreatMovie += "=" + UserLoginPara.Instance.UserID;
                 strCreatMovie += "&token";
-                strCreatMovie += "=" + UserLoginPara.Instance.UserToken;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 strCreatMovie += "&workid";
                 strCreatMovie += "=" + movieWorkId;
 
@@ -962,7 +963,7 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&userid";
                 strCreatMovie += "=" + UserLoginPara.Instance.UserID;
                 strCreatMovie += "&token";
-                strCreatMovie += "=" + UserLoginPara.Instance.UserToken;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 strCreatMovie += "&workid";
                 strCreatMovie += "=" + movieWorkId;
 
@@ -1030,7 +1031,7 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&userid";
                 strCreatMovie += "=" + UserLoginPara.Instance.UserID;
                 strCreatMovie += "&token";
-                strCreatMovie += "=" + UserLoginPara.Instance.UserToken;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
 
                 byte[] bytePost = System.Text.Encoding.UTF8.GetBytes(strCreatMovie);
                 request.ContentLength = bytePost.Length;
@@ -1107,7 +1108,7 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&userid";
                 strCreatMovie += "=" + UserLoginPara.Instance.UserID;
                 strCreatMovie += "&token";
-                strCreatMovie += "=" + UserLoginPara.Instance.UserToken;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 strCreatMovie += "&workid";
                 strCreatMovie += "=" + workId;
 
@@ -1251,35 +1252,35 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&userid";
                 strCreatMovie += "=" + UserLoginPara.Instance.UserID;
                 strCreatMovie += "&token";
-                strCreatMovie += "=" + UserLoginPara.Instance.UserToken;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 strCreatMovie += "&workid";
                 strCreatMovie += "=" + userCreatmovieInfor.WorkID;
                 strCreatMovie += "&movie_name";
-                strCreatMovie += "=" + userCreatmovieInfor.FilmName;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.FilmName, Encoding.UTF8);
                 strCreatMovie += "&movie_direct";
-                strCreatMovie += "=" + userCreatmovieInfor.Author;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.Author, Encoding.UTF8);
                 strCreatMovie += "&movie_actor";
-                strCreatMovie += "=" + userCreatmovieInfor.Actor;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.Actor, Encoding.UTF8);
                 strCreatMovie += "&movie_score";
-                strCreatMovie += "=" + userCreatmovieInfor.Score;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.Score, Encoding.UTF8);
                 strCreatMovie += "&movie_time";
-                strCreatMovie += "=" + userCreatmovieInfor.ShowTime;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.ShowTime, Encoding.UTF8);
                 strCreatMovie += "&movie_countory";
-                strCreatMovie += "=" + userCreatmovieInfor.Zone;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.Zone, Encoding.UTF8);
                 strCreatMovie += "&subtitle";
-                strCreatMovie += "=" + userCreatmovieInfor.SubTitle;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.SubTitle, Encoding.UTF8);
                 strCreatMovie += "&movie_bza";
-                strCreatMovie += "=" + userCreatmovieInfor.EditorNote;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.EditorNote, Encoding.UTF8);
                 strCreatMovie += "&movie_intro";
-                strCreatMovie += "=" + userCreatmovieInfor.Intro;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.Intro, Encoding.UTF8);
                 strCreatMovie += "&movie_type";
-                strCreatMovie += "=" + userCreatmovieInfor.Tags;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.Tags, Encoding.UTF8);
                 strCreatMovie += "&movie_istv";
-                strCreatMovie += "=" + userCreatmovieInfor.TvType;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.TvType, Encoding.UTF8);
                 strCreatMovie += "&movie_snum";
-                strCreatMovie += "=" + userCreatmovieInfor.TvSnum;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.TvSnum, Encoding.UTF8);
                 strCreatMovie += "&movie_enum";
-                strCreatMovie += "=" + userCreatmovieInfor.TvEnum;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(userCreatmovieInfor.TvEnum, Encoding.UTF8);
                 strCreatMovie += "&bpic_md5";
                 strCreatMovie += "=" + userCreatmovieInfor.BpicMD5;
                 strCreatMovie += "&spic_md5";
@@ -1350,7 +1351,7 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&userid";
                 strCreatMovie += "=" + UserLoginPara.Instance.UserID;
                 strCreatMovie += "&token";
-                strCreatMovie += "=" + UserLoginPara.Instance.UserToken;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 strCreatMovie += "&workid";
                 strCreatMovie += "=" + workId;
 
@@ -1424,7 +1425,7 @@ namespace ZenvaRen.Business
                 strCreatMovie += "&userid";
                 strCreatMovie += "=" + UserLoginPara.Instance.UserID;
                 strCreatMovie += "&token";
-                strCreatMovie += "=" + UserLoginPara.Instance.UserToken;
+                strCreatMovie += "=" + HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
                 strCreatMovie += "&workid";
                 strCreatMovie += "=" + workId;
 

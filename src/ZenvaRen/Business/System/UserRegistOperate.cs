@@ -3,6 +3,7 @@ using System;
 using System.Collections.Specialized;
 using System.Collections.Generic;
 using System.IO;
+using System.Web;
 using System.Net;
 using System.Text;
 using System.Xml;
@@ -28,7 +29,7 @@ namespace ZenvaRen.Business
                 httpWebRequest.ContentType = "application/x-www-form-urlencoded";
                 string para = "pk" + "=" + CommonMethod.GetMacByWMI()[0];
                 para = para + "&v" + "=" + CommonPara.InternalVersion.ToString();
-                para = para + "&nickname" + "=" + nickName;
+                para = para + "&nickname" + "=" + HttpUtility.UrlEncode(nickName, Encoding.UTF8);
                 para = para + "&userid" + "=" + UserLoginPara.Instance.UserID;
                 byte[] bs = Encoding.UTF8.GetBytes(para);
                 httpWebRequest.ContentLength = bs.Length;
@@ -85,7 +86,7 @@ namespace ZenvaRen.Business
                 httpWebRequest.ContentType = "application/x-www-form-urlencoded";
                 string para = "pk" + "=" + CommonMethod.GetMacByWMI()[0];
                 para = para + "&v" + "=" + CommonPara.InternalVersion.ToString();
-                para = para + "&email" + "=" + email;
+                para = para + "&email" + "=" + HttpUtility.UrlEncode(email, Encoding.UTF8);
                 para = para + "&userid" + "=" + UserLoginPara.Instance.UserID;
                 byte[] bs = Encoding.UTF8.GetBytes(para);
                 httpWebRequest.ContentLength = bs.Length;
@@ -143,7 +144,7 @@ namespace ZenvaRen.Business
                 httpWebRequest.ContentType = "application/x-www-form-urlencoded";
                 string para = "pk" + "=" + CommonMethod.GetMacByWMI()[0];
                 para = para + "&v" + "=" + CommonPara.InternalVersion.ToString();
-                para = para + "&email" + "=" + email;
+                para = para + "&email" + "=" + HttpUtility.UrlEncode(email, Encoding.UTF8);
                 para = para + "&type" + "=" + verifyType.ToString();
                 byte[] bs = Encoding.UTF8.GetBytes(para);
                 httpWebRequest.ContentLength = bs.Length;
@@ -202,7 +203,7 @@ namespace ZenvaRen.Business
                 httpWebRequest.ContentType = "application/x-www-form-urlencoded";
                 string para = "pk" + "=" + CommonMethod.GetMacByWMI()[0];
                 para = para + "&v" + "=" + CommonPara.InternalVersion.ToString();
-                para = para + "&email" + "=" + email;
+                para = para + "&email" + "=" + HttpUtility.UrlEncode(email, Encoding.UTF8);
                 para = para + "&vfcode" + "=" + vfcode;
                 para = para + "&type" + "=" + verifyType.ToString();
                 byte[] bs = Encoding.UTF8.GetBytes(para);
@@ -359,11 +360,11 @@ namespace ZenvaRen.Business
                 httpWebRequest.ContentType = "application/x-www-form-urlencoded";
                 string para = "pk" + "=" + CommonMethod.GetMacByWMI()[0];
                 para = para + "&v" + "=" + CommonPara.InternalVersion.ToString();
-                para = para + "&old_email" + "=" + oldEmail;
-                para = para + "&new_email" + "=" + newEmail;
+                para = para + "&old_email" + "=" + HttpUtility.UrlEncode(oldEmail, Encoding.UTF8);
+                para = para + "&new_email" + "=" + HttpUtility.UrlEncode(newEmail, Encoding.UTF8);
                 para = para + "&userid" + "=" + UserLoginPara.Instance.UserID;
                 para = para + "&vfcode" + "=" + vfcode;
-                para = para + "&pwd" + "=" + pwd;
+                para = para + "&pwd" + "=" + HttpUtility.UrlEncode(pwd, Encoding.UTF8);
                 byte[] bs = Encoding.UTF8.GetBytes(para);
                 httpWebRequest.ContentLength = bs.Length;
                 Stream reqStream = httpWebRequest.GetRequestStream();
@@ -421,9 +422,9 @@ namespace ZenvaRen.Business
                 httpWebRequest.ContentType = "application/x-www-form-urlencoded";
                 string para = "pk" + "=" + CommonMethod.GetMacByWMI()[0];
                 para = para + "&v" + "=" + CommonPara.InternalVersion.ToString();
-                para = para + "&email" + "=" + email;
+                para = para + "&email" + "=" + HttpUtility.UrlEncode(email, Encoding.UTF8);
                 para = para + "&vfcode" + "=" + vfcode;
-                para = para + "&pwd" + "=" + pwd;
+                para = para + "&pwd" + "=" + HttpUtility.UrlEncode(pwd, Encoding.UTF8);
                 byte[] bs = Encoding.UTF8.GetBytes(para);
                 httpWebRequest.ContentLength = bs.Length;
 
