@@ -13,10 +13,10 @@ namespace ZenvaRen.Business
 
     public class QrCodeOperate
     {
-        private static string getLoginQrCodeKeyResultPath = (CommonPara.GmDocumentPath + @"\GraphMovieStudios\LQR");
-        private static string userQrLoginInforPath = (CommonPara.GmDocumentPath + @"\GraphMovieStudios\QLI");
-        private static string getFtpQrCodeKeyResultPath = (CommonPara.GmDocumentPath + @"\GraphMovieStudios\FQR");
-        private static string ftpConnectInforPath = (CommonPara.GmDocumentPath + @"\GraphMovieStudios\FCI");
+        private static string getLoginQrCodeKeyResultPath = CommonPara.GmDocumentPath + @"\GraphMovieStudios\LQR";
+        private static string userQrLoginInforPath = CommonPara.GmDocumentPath + @"\GraphMovieStudios\QLI";
+        private static string getFtpQrCodeKeyResultPath = CommonPara.GmDocumentPath + @"\GraphMovieStudios\FQR";
+        private static string ftpConnectInforPath = CommonPara.GmDocumentPath + @"\GraphMovieStudios\FCI";
 
         public static Image QrCodeImage(string qrCode, Image logoImage)
         {
@@ -43,7 +43,7 @@ namespace ZenvaRen.Business
             }
             Graphics graphics = Graphics.FromImage(imgBack);
             graphics.DrawImage(imgBack, 0, 0, imgBack.Width, imgBack.Height);
-            graphics.DrawImage(destImg, (int) ((imgBack.Width / 2) - (destImg.Width / 2)), (int) ((imgBack.Width / 2) - (destImg.Width / 2)), destImg.Width, destImg.Height);
+            graphics.DrawImage(destImg, (imgBack.Width / 2) - (destImg.Width / 2), (imgBack.Width / 2) - (destImg.Width / 2), destImg.Width, destImg.Height);
             GC.Collect();
             return imgBack;
         }
@@ -80,13 +80,13 @@ namespace ZenvaRen.Business
                 HttpWebRequest request = (HttpWebRequest) WebRequest.Create(CommonPara.GetLoginQrKeyUrl);
                 request.Method = "POST";
                 request.ContentType = "application/x-www-form-urlencoded";
-                string s = "pk";
-                s = s + "=" + CommonMethod.GetMacByWMI()[0];
-                s = s + "&v";
-                s = s + "=" + CommonPara.InternalVersion;
-                s = s + "&qrcode";
-                string str2 = s + "=" + qrCode;
-                byte[] bytes = Encoding.UTF8.GetBytes(str2);
+                string postData = "pk";
+                postData = postData + "=" + CommonMethod.GetMacByWMI()[0];
+                postData = postData + "&v";
+                postData = postData + "=" + CommonPara.InternalVersion;
+                postData = postData + "&qrcode";
+                postData = postData + "=" + qrCode;
+                byte[] bytes = Encoding.UTF8.GetBytes(postData);
                 request.ContentLength = bytes.Length;
                 Stream requestStream = request.GetRequestStream();
                 requestStream.Write(bytes, 0, bytes.Length);
@@ -112,12 +112,12 @@ namespace ZenvaRen.Business
                     document.XmlResolver = null;
                     document.Load(getLoginQrCodeKeyResultPath);
                     File.Delete(getLoginQrCodeKeyResultPath);
-                    XmlElement documentElement = document.DocumentElement;
-                    XmlNodeList elementsByTagName = documentElement.GetElementsByTagName("status");
-                    if (elementsByTagName[0].InnerText == "1")
+                    XmlElement root = document.DocumentElement;
+                    XmlNodeList nodeList = root.GetElementsByTagName("status");
+                    if (nodeList[0].InnerText == "1")
                     {
-                        elementsByTagName = documentElement.GetElementsByTagName("qrcode");
-                        UserLoginPara.Instance.QrCodekey = elementsByTagName[0].InnerText;
+                        nodeList = root.GetElementsByTagName("qrcode");
+                        UserLoginPara.Instance.QrCodekey = nodeList[0].InnerText;
                     }
                     else
                     {
@@ -138,13 +138,13 @@ namespace ZenvaRen.Business
                 HttpWebRequest request = (HttpWebRequest) WebRequest.Create(CommonPara.UserQrLoginUrl);
                 request.Method = "POST";
                 request.ContentType = "application/x-www-form-urlencoded";
-                string s = "pk";
-                s = s + "=" + CommonMethod.GetMacByWMI()[0];
-                s = s + "&v";
-                s = s + "=" + CommonPara.InternalVersion;
-                s = s + "&qrcode";
-                string str2 = s + "=" + qrCode;
-                byte[] bytes = Encoding.UTF8.GetBytes(str2);
+                string postData = "pk";
+                postData = postData + "=" + CommonMethod.GetMacByWMI()[0];
+                postData = postData + "&v";
+                postData = postData + "=" + CommonPara.InternalVersion;
+                postData = postData + "&qrcode";
+                postData = postData + "=" + qrCode;
+                byte[] bytes = Encoding.UTF8.GetBytes(postData);
                 request.ContentLength = bytes.Length;
                 Stream requestStream = request.GetRequestStream();
                 requestStream.Write(bytes, 0, bytes.Length);
@@ -170,83 +170,83 @@ namespace ZenvaRen.Business
                     document.XmlResolver = null;
                     document.Load(userQrLoginInforPath);
                     File.Delete(userQrLoginInforPath);
-                    XmlElement documentElement = document.DocumentElement;
-                    XmlNodeList elementsByTagName = documentElement.GetElementsByTagName("status");
-                    if (elementsByTagName[0].InnerText != "1")
+                    XmlElement root = document.DocumentElement;
+                    XmlNodeList nodeList = root.GetElementsByTagName("status");
+                    if (nodeList[0].InnerText != "1")
                     {
                         UserLoginPara.Instance.IsLoginSuccess = false;
-                        elementsByTagName = documentElement.GetElementsByTagName("desc");
-                        UserLoginPara.Instance.LoginErrorInfor = elementsByTagName[0].InnerText == "" ? "登录异常，请重新登录！" : elementsByTagName[0].InnerText;
+                        nodeList = root.GetElementsByTagName("desc");
+                        UserLoginPara.Instance.LoginErrorInfor = nodeList[0].InnerText == "" ? "登录异常，请重新登录！" : nodeList[0].InnerText;
                     }
-                    else if (elementsByTagName[0].InnerText == "1")
+                    else if (nodeList[0].InnerText == "1")
                     {
                         UserLoginPara.Instance.IsLoginSuccess = true;
-                        elementsByTagName = documentElement.GetElementsByTagName("opt");
-                        foreach (XmlNode node in elementsByTagName)
+                        nodeList = root.GetElementsByTagName("opt");
+                        foreach (XmlNode node in nodeList)
                         {
-                            XmlNodeList list2 = ((XmlElement) node).GetElementsByTagName("name");
-                            UserLoginPara.Instance.UserGmOptName = list2[0].InnerText;
-                            elementsByTagName = documentElement.GetElementsByTagName("data");
-                            foreach (XmlNode node2 in elementsByTagName)
+                            XmlNodeList nameList = ((XmlElement) node).GetElementsByTagName("name");
+                            UserLoginPara.Instance.UserGmOptName = nameList[0].InnerText;
+                            nodeList = root.GetElementsByTagName("data");
+                            foreach (XmlNode dataNode in nodeList)
                             {
-                                XmlNodeList list42 = ((XmlElement) node2).GetElementsByTagName("title");
-                                UserLoginPara.Instance.UserGmOptDataTitle = list42[0].InnerText;
-                                XmlNodeList list43 = ((XmlElement) node2).GetElementsByTagName("url");
-                                UserLoginPara.Instance.UserGmOptDataUrl = list43[0].InnerText;
-                                XmlNodeList list44 = ((XmlElement) node2).GetElementsByTagName("msg");
-                                UserLoginPara.Instance.UserGmOptDataMsg = list44[0].InnerText;
+                                XmlNodeList titleList = ((XmlElement) dataNode).GetElementsByTagName("title");
+                                UserLoginPara.Instance.UserGmOptDataTitle = titleList[0].InnerText;
+                                XmlNodeList urlList = ((XmlElement) dataNode).GetElementsByTagName("url");
+                                UserLoginPara.Instance.UserGmOptDataUrl = urlList[0].InnerText;
+                                XmlNodeList msgList = ((XmlElement) dataNode).GetElementsByTagName("msg");
+                                UserLoginPara.Instance.UserGmOptDataMsg = msgList[0].InnerText;
                             }
                         }
-                        elementsByTagName = documentElement.GetElementsByTagName("user");
-                        foreach (XmlNode node3 in elementsByTagName)
+                        nodeList = root.GetElementsByTagName("user");
+                        foreach (XmlNode userNode in nodeList)
                         {
-                            XmlNodeList list3 = ((XmlElement) node3).GetElementsByTagName("userid");
-                            UserLoginPara.Instance.UserID = list3[0].InnerText;
-                            XmlNodeList list4 = ((XmlElement) node3).GetElementsByTagName("nickname");
-                            UserLoginPara.Instance.NickName = list4[0].InnerText;
-                            XmlNodeList list5 = ((XmlElement) node3).GetElementsByTagName("feeling");
-                            UserLoginPara.Instance.Feeling = list5[0].InnerText;
-                            XmlNodeList list6 = ((XmlElement) node3).GetElementsByTagName("avatar");
-                            UserLoginPara.Instance.Avatar = list6[0].InnerText;
-                            XmlNodeList list7 = ((XmlElement) node3).GetElementsByTagName("role");
-                            UserLoginPara.Instance.Role = list7[0].InnerText;
-                            XmlNodeList list8 = ((XmlElement) node3).GetElementsByTagName("vip");
-                            UserLoginPara.Instance.Vip = list8[0].InnerText;
-                            XmlNodeList list9 = ((XmlElement) node3).GetElementsByTagName("level");
-                            UserLoginPara.Instance.UserLevel = list9[0].InnerText;
-                            XmlNodeList list10 = ((XmlElement) node3).GetElementsByTagName("lvexp");
-                            UserLoginPara.Instance.Levelexp = list10[0].InnerText;
-                            XmlNodeList list11 = ((XmlElement) node3).GetElementsByTagName("currexp");
-                            UserLoginPara.Instance.Currexp = list11[0].InnerText;
-                            XmlNodeList list12 = ((XmlElement) node3).GetElementsByTagName("nextexp");
-                            UserLoginPara.Instance.Nextexp = list12[0].InnerText;
-                            XmlNodeList list13 = ((XmlElement) node3).GetElementsByTagName("email");
-                            UserLoginPara.Instance.UserEmail = list13[0].InnerText;
-                            XmlNodeList list14 = ((XmlElement) node3).GetElementsByTagName("pwd");
-                            UserLoginPara.Instance.UserPwd = list14[0].InnerText;
-                            XmlNodeList list15 = ((XmlElement) node3).GetElementsByTagName("gold");
-                            UserLoginPara.Instance.Gold = list15[0].InnerText;
-                            XmlNodeList list16 = ((XmlElement) node3).GetElementsByTagName("beplayed");
-                            UserLoginPara.Instance.BePlayed = list16[0].InnerText;
-                            XmlNodeList list17 = ((XmlElement) node3).GetElementsByTagName("belike");
-                            UserLoginPara.Instance.Belike = list17[0].InnerText;
-                            XmlNodeList list18 = ((XmlElement) node3).GetElementsByTagName("fans");
-                            UserLoginPara.Instance.Fans = list18[0].InnerText;
-                            XmlNodeList list19 = ((XmlElement) node3).GetElementsByTagName("follow");
-                            UserLoginPara.Instance.Follow = list19[0].InnerText;
-                            XmlNodeList list20 = ((XmlElement) node3).GetElementsByTagName("work_ing");
-                            UserLoginPara.Instance.Working = list20[0].InnerText;
-                            XmlNodeList list21 = ((XmlElement) node3).GetElementsByTagName("work_online");
-                            UserLoginPara.Instance.WorkOnline = list21[0].InnerText;
-                            XmlNodeList list22 = ((XmlElement) node3).GetElementsByTagName("work_cked");
-                            UserLoginPara.Instance.WorkCked = list22[0].InnerText;
-                            XmlNodeList list23 = ((XmlElement) node3).GetElementsByTagName("work_offline");
-                            UserLoginPara.Instance.WorkOffline = list23[0].InnerText;
-                            XmlNodeList list24 = ((XmlElement) node3).GetElementsByTagName("newmsg_count");
-                            UserLoginPara.Instance.NewmsgCount = list24[0].InnerText;
+                            XmlNodeList useridList = ((XmlElement) userNode).GetElementsByTagName("userid");
+                            UserLoginPara.Instance.UserID = useridList[0].InnerText;
+                            XmlNodeList nicknameList = ((XmlElement) userNode).GetElementsByTagName("nickname");
+                            UserLoginPara.Instance.NickName = nicknameList[0].InnerText;
+                            XmlNodeList feelingList = ((XmlElement) userNode).GetElementsByTagName("feeling");
+                            UserLoginPara.Instance.Feeling = feelingList[0].InnerText;
+                            XmlNodeList avatarList = ((XmlElement) userNode).GetElementsByTagName("avatar");
+                            UserLoginPara.Instance.Avatar = avatarList[0].InnerText;
+                            XmlNodeList roleList = ((XmlElement) userNode).GetElementsByTagName("role");
+                            UserLoginPara.Instance.Role = roleList[0].InnerText;
+                            XmlNodeList vipList = ((XmlElement) userNode).GetElementsByTagName("vip");
+                            UserLoginPara.Instance.Vip = vipList[0].InnerText;
+                            XmlNodeList levelList = ((XmlElement) userNode).GetElementsByTagName("level");
+                            UserLoginPara.Instance.UserLevel = levelList[0].InnerText;
+                            XmlNodeList lvexpList = ((XmlElement) userNode).GetElementsByTagName("lvexp");
+                            UserLoginPara.Instance.Levelexp = lvexpList[0].InnerText;
+                            XmlNodeList currexpList = ((XmlElement) userNode).GetElementsByTagName("currexp");
+                            UserLoginPara.Instance.Currexp = currexpList[0].InnerText;
+                            XmlNodeList nextexpList = ((XmlElement) userNode).GetElementsByTagName("nextexp");
+                            UserLoginPara.Instance.Nextexp = nextexpList[0].InnerText;
+                            XmlNodeList emailList = ((XmlElement) userNode).GetElementsByTagName("email");
+                            UserLoginPara.Instance.UserEmail = emailList[0].InnerText;
+                            XmlNodeList pwdList = ((XmlElement) userNode).GetElementsByTagName("pwd");
+                            UserLoginPara.Instance.UserPwd = pwdList[0].InnerText;
+                            XmlNodeList goldList = ((XmlElement) userNode).GetElementsByTagName("gold");
+                            UserLoginPara.Instance.Gold = goldList[0].InnerText;
+                            XmlNodeList beplayedList = ((XmlElement) userNode).GetElementsByTagName("beplayed");
+                            UserLoginPara.Instance.BePlayed = beplayedList[0].InnerText;
+                            XmlNodeList belikeList = ((XmlElement) userNode).GetElementsByTagName("belike");
+                            UserLoginPara.Instance.Belike = belikeList[0].InnerText;
+                            XmlNodeList fansList = ((XmlElement) userNode).GetElementsByTagName("fans");
+                            UserLoginPara.Instance.Fans = fansList[0].InnerText;
+                            XmlNodeList followList = ((XmlElement) userNode).GetElementsByTagName("follow");
+                            UserLoginPara.Instance.Follow = followList[0].InnerText;
+                            XmlNodeList workIngList = ((XmlElement) userNode).GetElementsByTagName("work_ing");
+                            UserLoginPara.Instance.Working = workIngList[0].InnerText;
+                            XmlNodeList workOnlineList = ((XmlElement) userNode).GetElementsByTagName("work_online");
+                            UserLoginPara.Instance.WorkOnline = workOnlineList[0].InnerText;
+                            XmlNodeList workCkedList = ((XmlElement) userNode).GetElementsByTagName("work_cked");
+                            UserLoginPara.Instance.WorkCked = workCkedList[0].InnerText;
+                            XmlNodeList workOfflineList = ((XmlElement) userNode).GetElementsByTagName("work_offline");
+                            UserLoginPara.Instance.WorkOffline = workOfflineList[0].InnerText;
+                            XmlNodeList newmsgCountList = ((XmlElement) userNode).GetElementsByTagName("newmsg_count");
+                            UserLoginPara.Instance.NewmsgCount = newmsgCountList[0].InnerText;
                         }
-                        elementsByTagName = documentElement.GetElementsByTagName("token");
-                        UserLoginPara.Instance.UserToken = System.Web.HttpUtility.UrlDecode(elementsByTagName[0].InnerText, Encoding.UTF8);
+                        nodeList = root.GetElementsByTagName("token");
+                        UserLoginPara.Instance.UserToken = System.Web.HttpUtility.UrlDecode(nodeList[0].InnerText, Encoding.UTF8);
                     }
                 }
             }
@@ -263,17 +263,17 @@ namespace ZenvaRen.Business
                 HttpWebRequest request = (HttpWebRequest) WebRequest.Create(CommonPara.GetFtpQrKeyUrl);
                 request.Method = "POST";
                 request.ContentType = "application/x-www-form-urlencoded";
-                string s = "pk";
-                s = s + "=" + CommonMethod.GetMacByWMI()[0];
-                s = s + "&v";
-                s = s + "=" + CommonPara.InternalVersion;
-                s = s + "&qrcode";
-                s = s + "=" + qrCode;
-                s = s + "&userid";
-                s = s + "=" + UserLoginPara.Instance.UserID;
-                s = s + "&token";
-                string str2 = s + "=" + System.Web.HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
-                byte[] bytes = Encoding.UTF8.GetBytes(str2);
+                string postData = "pk";
+                postData = postData + "=" + CommonMethod.GetMacByWMI()[0];
+                postData = postData + "&v";
+                postData = postData + "=" + CommonPara.InternalVersion;
+                postData = postData + "&qrcode";
+                postData = postData + "=" + qrCode;
+                postData = postData + "&userid";
+                postData = postData + "=" + UserLoginPara.Instance.UserID;
+                postData = postData + "&token";
+                postData = postData + "=" + System.Web.HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
+                byte[] bytes = Encoding.UTF8.GetBytes(postData);
                 request.ContentLength = bytes.Length;
                 Stream requestStream = request.GetRequestStream();
                 requestStream.Write(bytes, 0, bytes.Length);
@@ -299,12 +299,12 @@ namespace ZenvaRen.Business
                     document.XmlResolver = null;
                     document.Load(getFtpQrCodeKeyResultPath);
                     File.Delete(getFtpQrCodeKeyResultPath);
-                    XmlElement documentElement = document.DocumentElement;
-                    XmlNodeList elementsByTagName = documentElement.GetElementsByTagName("status");
-                    if (elementsByTagName[0].InnerText == "1")
+                    XmlElement root = document.DocumentElement;
+                    XmlNodeList nodeList = root.GetElementsByTagName("status");
+                    if (nodeList[0].InnerText == "1")
                     {
-                        elementsByTagName = documentElement.GetElementsByTagName("qrcode");
-                        FtpConnectPara.Instance.FtpQrCode = elementsByTagName[0].InnerText;
+                        nodeList = root.GetElementsByTagName("qrcode");
+                        FtpConnectPara.Instance.FtpQrCode = nodeList[0].InnerText;
                     }
                     else
                     {
@@ -326,17 +326,17 @@ namespace ZenvaRen.Business
                 HttpWebRequest request = (HttpWebRequest) WebRequest.Create(CommonPara.GetFtpMobileConnectUrl);
                 request.Method = "POST";
                 request.ContentType = "application/x-www-form-urlencoded";
-                string s = "pk";
-                s = s + "=" + CommonMethod.GetMacByWMI()[0];
-                s = s + "&v";
-                s = s + "=" + CommonPara.InternalVersion;
-                s = s + "&qrcode";
-                s = s + "=" + qrCode;
-                s = s + "&userid";
-                s = s + "=" + UserLoginPara.Instance.UserID;
-                s = s + "&token";
-                string str2 = s + "=" + System.Web.HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
-                byte[] bytes = Encoding.UTF8.GetBytes(str2);
+                string postData = "pk";
+                postData = postData + "=" + CommonMethod.GetMacByWMI()[0];
+                postData = postData + "&v";
+                postData = postData + "=" + CommonPara.InternalVersion;
+                postData = postData + "&qrcode";
+                postData = postData + "=" + qrCode;
+                postData = postData + "&userid";
+                postData = postData + "=" + UserLoginPara.Instance.UserID;
+                postData = postData + "&token";
+                postData = postData + "=" + System.Web.HttpUtility.UrlEncode(UserLoginPara.Instance.UserToken, Encoding.UTF8);
+                byte[] bytes = Encoding.UTF8.GetBytes(postData);
                 request.ContentLength = bytes.Length;
                 Stream requestStream = request.GetRequestStream();
                 requestStream.Write(bytes, 0, bytes.Length);
@@ -362,31 +362,31 @@ namespace ZenvaRen.Business
                     document.XmlResolver = null;
                     document.Load(ftpConnectInforPath);
                     File.Delete(ftpConnectInforPath);
-                    XmlElement documentElement = document.DocumentElement;
-                    XmlNodeList elementsByTagName = documentElement.GetElementsByTagName("status");
-                    if (elementsByTagName[0].InnerText != "1")
+                    XmlElement root = document.DocumentElement;
+                    XmlNodeList nodeList = root.GetElementsByTagName("status");
+                    if (nodeList[0].InnerText != "1")
                     {
                         FtpConnectPara.Instance.IsFtpConnectSuccess = false;
                     }
-                    else if (elementsByTagName[0].InnerText == "1")
+                    else if (nodeList[0].InnerText == "1")
                     {
                         FtpConnectPara.Instance.IsFtpConnectSuccess = true;
-                        elementsByTagName = documentElement.GetElementsByTagName("qrcode");
-                        FtpConnectPara.Instance.FtpQrCode = elementsByTagName[0].InnerText;
-                        elementsByTagName = documentElement.GetElementsByTagName("ip");
-                        FtpConnectPara.Instance.IpAdress = elementsByTagName[0].InnerText;
-                        elementsByTagName = documentElement.GetElementsByTagName("system");
-                        FtpConnectPara.Instance.DeviceSystem = elementsByTagName[0].InnerText;
-                        elementsByTagName = documentElement.GetElementsByTagName("model");
-                        FtpConnectPara.Instance.DeviceModel = elementsByTagName[0].InnerText;
-                        elementsByTagName = documentElement.GetElementsByTagName("imei");
-                        FtpConnectPara.Instance.DeviceIMEI = elementsByTagName[0].InnerText;
-                        elementsByTagName = documentElement.GetElementsByTagName("type");
-                        FtpConnectPara.Instance.FtpOperateType = elementsByTagName[0].InnerText;
-                        elementsByTagName = documentElement.GetElementsByTagName("path");
-                        FtpConnectPara.Instance.FtpFilePath = elementsByTagName[0].InnerText;
-                        elementsByTagName = documentElement.GetElementsByTagName("works");
-                        FtpConnectPara.Instance.FtpGetFileName = elementsByTagName[0].InnerText;
+                        nodeList = root.GetElementsByTagName("qrcode");
+                        FtpConnectPara.Instance.FtpQrCode = nodeList[0].InnerText;
+                        nodeList = root.GetElementsByTagName("ip");
+                        FtpConnectPara.Instance.IpAdress = nodeList[0].InnerText;
+                        nodeList = root.GetElementsByTagName("system");
+                        FtpConnectPara.Instance.DeviceSystem = nodeList[0].InnerText;
+                        nodeList = root.GetElementsByTagName("model");
+                        FtpConnectPara.Instance.DeviceModel = nodeList[0].InnerText;
+                        nodeList = root.GetElementsByTagName("imei");
+                        FtpConnectPara.Instance.DeviceIMEI = nodeList[0].InnerText;
+                        nodeList = root.GetElementsByTagName("type");
+                        FtpConnectPara.Instance.FtpOperateType = nodeList[0].InnerText;
+                        nodeList = root.GetElementsByTagName("path");
+                        FtpConnectPara.Instance.FtpFilePath = nodeList[0].InnerText;
+                        nodeList = root.GetElementsByTagName("works");
+                        FtpConnectPara.Instance.FtpGetFileName = nodeList[0].InnerText;
                     }
                 }
             }
