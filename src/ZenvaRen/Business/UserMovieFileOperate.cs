@@ -128,14 +128,14 @@ namespace ZenvaRen.Business
                     }
                     else if (xnl[0].InnerText == "1")
                     {
-                        XmlNodeList xnl1 = xe.GetElementsByTagName("work_total");
-                        UserMovieFilePara.Instance.WorkTotal = Convert.ToInt32(xnl1[0].InnerText);
-                        XmlNodeList xnl2 = xe.GetElementsByTagName("page_total");
-                        UserMovieFilePara.Instance.PageTotal = Convert.ToInt32(xnl2[0].InnerText);
-                        XmlNodeList xnl3 = xe.GetElementsByTagName("page_now");
-                        UserMovieFilePara.Instance.PageNow = Convert.ToInt32(xnl3[0].InnerText);
-                        XmlNodeList xnl4 = xe.GetElementsByTagName("page_limit");
-                        UserMovieFilePara.Instance.PageLimit = Convert.ToInt32(xnl4[0].InnerText);
+                        XmlNodeList xnl_workTotal = xe.GetElementsByTagName("work_total");
+                        UserMovieFilePara.Instance.WorkTotal = Convert.ToInt32(xnl_workTotal[0].InnerText);
+                        XmlNodeList xnl_pageTotal = xe.GetElementsByTagName("page_total");
+                        UserMovieFilePara.Instance.PageTotal = Convert.ToInt32(xnl_pageTotal[0].InnerText);
+                        XmlNodeList xnl_pageNow = xe.GetElementsByTagName("page_now");
+                        UserMovieFilePara.Instance.PageNow = Convert.ToInt32(xnl_pageNow[0].InnerText);
+                        XmlNodeList xnl_pageLimit = xe.GetElementsByTagName("page_limit");
+                        UserMovieFilePara.Instance.PageLimit = Convert.ToInt32(xnl_pageLimit[0].InnerText);
 
                         xnl = xe.GetElementsByTagName("works");
                         foreach (XmlNode xn in xnl)
@@ -592,14 +592,14 @@ namespace ZenvaRen.Business
                     }
                     else if (xnl[0].InnerText == "1")
                     {
-                        XmlNodeList xnl1 = xe.GetElementsByTagName("searchcount");
-                        DbSearchPara.Instance.SearchCount = Convert.ToInt32(xnl1[0].InnerText);
-                        XmlNodeList xnl2 = xe.GetElementsByTagName("page_total");
-                        DbSearchPara.Instance.PageTotal = Convert.ToInt32(xnl2[0].InnerText);
-                        XmlNodeList xnl3 = xe.GetElementsByTagName("page_now");
-                        DbSearchPara.Instance.PageNow = Convert.ToInt32(xnl3[0].InnerText);
-                        XmlNodeList xnl4 = xe.GetElementsByTagName("page_limit");
-                        DbSearchPara.Instance.PageLimit = Convert.ToInt32(xnl4[0].InnerText);
+                        XmlNodeList xnl_searchCount = xe.GetElementsByTagName("searchcount");
+                        DbSearchPara.Instance.SearchCount = Convert.ToInt32(xnl_searchCount[0].InnerText);
+                        XmlNodeList xnl_pageTotal = xe.GetElementsByTagName("page_total");
+                        DbSearchPara.Instance.PageTotal = Convert.ToInt32(xnl_pageTotal[0].InnerText);
+                        XmlNodeList xnl_pageNow = xe.GetElementsByTagName("page_now");
+                        DbSearchPara.Instance.PageNow = Convert.ToInt32(xnl_pageNow[0].InnerText);
+                        XmlNodeList xnl_pageLimit = xe.GetElementsByTagName("page_limit");
+                        DbSearchPara.Instance.PageLimit = Convert.ToInt32(xnl_pageLimit[0].InnerText);
                         xnl = xe.GetElementsByTagName("dbmsg");
                         foreach (XmlNode xn in xnl)
                         {
@@ -701,18 +701,18 @@ namespace ZenvaRen.Business
                     else if (xnl[0].InnerText == "1")
                     {
                         DbSearchPara.Instance.IsGetFileSuccess = true;
-                        XmlNodeList xnl1 = xe.GetElementsByTagName("ingcount");
-                        DbSearchPara.Instance.IngCount = Convert.ToInt32(xnl1[0].InnerText);
-                        XmlNodeList xnl_1 = xe.GetElementsByTagName("okcount");
-                        DbSearchPara.Instance.OkCount = Convert.ToInt32(xnl_1[0].InnerText);
-                        XmlNodeList xnl_2 = xe.GetElementsByTagName("weicount");
-                        DbSearchPara.Instance.WeiCount = Convert.ToInt32(xnl_2[0].InnerText);
-                        XmlNodeList xnl2 = xe.GetElementsByTagName("waitingcount");
-                        DbSearchPara.Instance.WaitingCount = Convert.ToInt32(xnl2[0].InnerText);
-                        XmlNodeList xnl3 = xe.GetElementsByTagName("contributecount");
-                        DbSearchPara.Instance.ContributeCount = Convert.ToInt32(xnl3[0].InnerText);
-                        XmlNodeList xnl4 = xe.GetElementsByTagName("first_finished_reword");
-                        DbSearchPara.Instance.FirstFinishReward = Convert.ToInt32(xnl4[0].InnerText);
+                        XmlNodeList xnl_ingCount = xe.GetElementsByTagName("ingcount");
+                        DbSearchPara.Instance.IngCount = Convert.ToInt32(xnl_ingCount[0].InnerText);
+                        XmlNodeList xnl_okCount = xe.GetElementsByTagName("okcount");
+                        DbSearchPara.Instance.OkCount = Convert.ToInt32(xnl_okCount[0].InnerText);
+                        XmlNodeList xnl_weiCount = xe.GetElementsByTagName("weicount");
+                        DbSearchPara.Instance.WeiCount = Convert.ToInt32(xnl_weiCount[0].InnerText);
+                        XmlNodeList xnl_waitingCount = xe.GetElementsByTagName("waitingcount");
+                        DbSearchPara.Instance.WaitingCount = Convert.ToInt32(xnl_waitingCount[0].InnerText);
+                        XmlNodeList xnl_contributeCount = xe.GetElementsByTagName("contributecount");
+                        DbSearchPara.Instance.ContributeCount = Convert.ToInt32(xnl_contributeCount[0].InnerText);
+                        XmlNodeList xnl_firstFinishReward = xe.GetElementsByTagName("first_finished_reword");
+                        DbSearchPara.Instance.FirstFinishReward = Convert.ToInt32(xnl_firstFinishReward[0].InnerText);
                         /////动漫库影片信息
                         xnl = xe.GetElementsByTagName("dbmsg");
                         foreach (XmlNode xn in xnl)
@@ -1066,16 +1066,16 @@ namespace ZenvaRen.Business
                     XmlNodeList xnl = xe.GetElementsByTagName("status");
                     if (xnl[0].InnerText == "1")
                     {
-                        XmlNodeList xnl_1 = xe.GetElementsByTagName("edit");
-                        XmlNodeList xnl_2 = xe.GetElementsByTagName("online");
-                        XmlNodeList xnl_3 = xe.GetElementsByTagName("schedule");
-                        XmlNodeList xnl_4 = xe.GetElementsByTagName("official");
-                        XmlNodeList xnl_5 = xe.GetElementsByTagName("offline");
+                        XmlNodeList xnl_edit = xe.GetElementsByTagName("edit");
+                        XmlNodeList xnl_online = xe.GetElementsByTagName("online");
+                        XmlNodeList xnl_schedule = xe.GetElementsByTagName("schedule");
+                        XmlNodeList xnl_official = xe.GetElementsByTagName("official");
+                        XmlNodeList xnl_offline = xe.GetElementsByTagName("offline");
 
-                        userMovieFileNumDic.Add("OnlineNum", xnl_2[0].InnerText);
-                        userMovieFileNumDic.Add("OnDateNum", xnl_3[0].InnerText);
-                        userMovieFileNumDic.Add("OfficialNum", xnl_4[0].InnerText);
-                        userMovieFileNumDic.Add("OfflineNum", xnl_5[0].InnerText);
+                        userMovieFileNumDic.Add("OnlineNum", xnl_online[0].InnerText);
+                        userMovieFileNumDic.Add("OnDateNum", xnl_schedule[0].InnerText);
+                        userMovieFileNumDic.Add("OfficialNum", xnl_official[0].InnerText);
+                        userMovieFileNumDic.Add("OfflineNum", xnl_offline[0].InnerText);
                         return userMovieFileNumDic;
                     }
                     else
