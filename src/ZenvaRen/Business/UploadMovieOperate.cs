@@ -145,12 +145,12 @@ namespace ZenvaRen.Business
                     {
                         //上传成功
                         UploadMoviePara.Instance.IsSetupMovieUploadOk = true;
-                        XmlNodeList xnl1 = xn.GetElementsByTagName("workid");
-                        UploadMoviePara.Instance.Workid = xnl1[0].InnerText == "" ? UploadMoviePara.Instance.Workid : xnl1[0].InnerText;
-                        XmlNodeList xnl2 = xn.GetElementsByTagName("uploadkey");
-                        UploadMoviePara.Instance.Uploadkey = xnl2[0].InnerText == "" ? UploadMoviePara.Instance.Uploadkey : xnl2[0].InnerText;
-                        XmlNodeList xnl3 = xn.GetElementsByTagName("regcer");
-                        UploadMoviePara.Instance.Regcer = xnl3[0].InnerText;
+                        XmlNodeList xnl_workid = xn.GetElementsByTagName("workid");
+                        UploadMoviePara.Instance.Workid = xnl_workid[0].InnerText == "" ? UploadMoviePara.Instance.Workid : xnl_workid[0].InnerText;
+                        XmlNodeList xnl_uploadkey = xn.GetElementsByTagName("uploadkey");
+                        UploadMoviePara.Instance.Uploadkey = xnl_uploadkey[0].InnerText == "" ? UploadMoviePara.Instance.Uploadkey : xnl_uploadkey[0].InnerText;
+                        XmlNodeList xnl_regcer = xn.GetElementsByTagName("regcer");
+                        UploadMoviePara.Instance.Regcer = xnl_regcer[0].InnerText;
                     }
                 }
             }
@@ -416,36 +416,36 @@ namespace ZenvaRen.Business
                     XmlNodeList xnl0 = xn.GetElementsByTagName("UploadMovieFileContent");
                     foreach (XmlNode xmlNode in xnl0)
                     {
-                        XmlElement xml1 = (XmlElement)xmlNode;
-                        XmlNodeList xnl1 = xml1.GetElementsByTagName("MovieFilePath");
+                        XmlElement contentElement = (XmlElement)xmlNode;
+                        XmlNodeList xnl_movieFilePath = contentElement.GetElementsByTagName("MovieFilePath");
                         if (!desXMLDic.Keys.Contains("MovieFilePath"))
                         {
-                            desXMLDic.Add("MovieFilePath", xnl1[0].InnerText);
+                            desXMLDic.Add("MovieFilePath", xnl_movieFilePath[0].InnerText);
                         }
-                        XmlNodeList xnl2 = xml1.GetElementsByTagName("GesMd5");
+                        XmlNodeList xnl_gesMd5 = contentElement.GetElementsByTagName("GesMd5");
                         if (!desXMLDic.Keys.Contains("GesMd5"))
                         {
-                            desXMLDic.Add("GesMd5", xnl2[0].InnerText);
+                            desXMLDic.Add("GesMd5", xnl_gesMd5[0].InnerText);
                         }
-                        XmlNodeList xnl3 = xml1.GetElementsByTagName("WorkId");
+                        XmlNodeList xnl_workId = contentElement.GetElementsByTagName("WorkId");
                         if (!desXMLDic.Keys.Contains("WorkId"))
                         {
-                            desXMLDic.Add("WorkId", xnl3[0].InnerText);
+                            desXMLDic.Add("WorkId", xnl_workId[0].InnerText);
                         }
-                        XmlNodeList xnl4 = xml1.GetElementsByTagName("UploadKey");
+                        XmlNodeList xnl_uploadKey = contentElement.GetElementsByTagName("UploadKey");
                         if (!desXMLDic.Keys.Contains("UploadKey"))
                         {
-                            desXMLDic.Add("UploadKey", xnl4[0].InnerText);
+                            desXMLDic.Add("UploadKey", xnl_uploadKey[0].InnerText);
                         }
-                        XmlNodeList xnl5 = xml1.GetElementsByTagName("Regcer");
+                        XmlNodeList xnl_regcer = contentElement.GetElementsByTagName("Regcer");
                         if (!desXMLDic.Keys.Contains("Regcer"))
                         {
-                            desXMLDic.Add("Regcer", xnl5[0].InnerText);
+                            desXMLDic.Add("Regcer", xnl_regcer[0].InnerText);
                         }
-                        XmlNodeList xnl6 = xml1.GetElementsByTagName("LastSendImage");
+                        XmlNodeList xnl_lastSendImage = contentElement.GetElementsByTagName("LastSendImage");
                         if (!desXMLDic.Keys.Contains("LastSendImage"))
                         {
-                            desXMLDic.Add("LastSendImage", xnl6[0].InnerText);
+                            desXMLDic.Add("LastSendImage", xnl_lastSendImage[0].InnerText);
                         }
                     }
                 }
@@ -519,14 +519,14 @@ namespace ZenvaRen.Business
 
                     foreach (XmlNode xmlNode in xnl0)
                     {
-                        XmlElement xml1 = (XmlElement)xmlNode;
-                        XmlNodeList xnl1 = xml1.GetElementsByTagName("Image");
-                        XmlNodeList xnl2 = xml1.GetElementsByTagName("Content");
-                        if (xnl1.Count == xnl2.Count)
+                        XmlElement contentElement = (XmlElement)xmlNode;
+                        XmlNodeList xnl_image = contentElement.GetElementsByTagName("Image");
+                        XmlNodeList xnl_content = contentElement.GetElementsByTagName("Content");
+                        if (xnl_image.Count == xnl_content.Count)
                         {
-                            for (int i = 0; i < xnl1.Count; i++)
+                            for (int i = 0; i < xnl_image.Count; i++)
                             {
-                                desXMLDic.Add(xnl1[i].InnerText, xnl2[i].InnerText);
+                                desXMLDic.Add(xnl_image[i].InnerText, xnl_content[i].InnerText);
                             }
                         }
                     }
