@@ -63,9 +63,9 @@ namespace ZenvaRen.Business
                 xmlTextWriter.Close();
 
                 //保存备份文件
-                TimeSpan useSeconds = (DateTime.Now - lastBackUpTime);
+                TimeSpan sinceLastBackUp = (DateTime.Now - lastBackUpTime);
 
-                if (useSeconds.TotalMinutes >= 1)
+                if (sinceLastBackUp.TotalMinutes >= 1)
                 {
                     //获取配置文件信息
                     Dictionary<string, string> graphInfoDicNew = GetScriptInfo(scriptFilePath, false);
