@@ -242,6 +242,12 @@ namespace ZenvaRen.Business.Tests
             Assert.Equal(new[] { created[0] }, page2.Keys);
 
             Assert.Empty(MyWorks("online", "1", "10"));
+
+            // 服务的失败原因原样给出
+            UserLoginPara.Instance.UserToken = "not-issued";
+            MyWorks("edit", "1", "2");
+            Assert.False(UserMovieFilePara.Instance.IsGetFileSuccess);
+            Assert.Equal("登录已失效，请重新登录", UserMovieFilePara.Instance.DescInfor);
         }
 
         [Fact]

@@ -42,6 +42,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = postByte.Length;
                 Stream postStream = request.GetRequestStream();   //发送数据
                 postStream.Write(postByte, 0, postByte.Length);
+                postStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
@@ -89,6 +90,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = postByte.Length;
                 Stream postStream = request.GetRequestStream();   //发送数据
                 postStream.Write(postByte, 0, postByte.Length);
+                postStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);

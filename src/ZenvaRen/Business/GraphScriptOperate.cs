@@ -11,6 +11,7 @@ namespace ZenvaRen.Business
     {
         public static void SaveGraphEditorScript(Dictionary<string, string> graphInfoDic, string scriptFilePath, ref DateTime lastBackUpTime)
         {
+            XmlTextWriter xmlTextWriter = null;
             try
             {
                 if (File.Exists(scriptFilePath))//文件已经存在则删除
@@ -18,7 +19,7 @@ namespace ZenvaRen.Business
                     File.Delete(scriptFilePath);
                 }
 
-                XmlTextWriter xmlTextWriter = new XmlTextWriter(scriptFilePath, null);//创建XmlTextWriter的新实例
+                xmlTextWriter = new XmlTextWriter(scriptFilePath, null);//创建XmlTextWriter的新实例
 
                 xmlTextWriter.Formatting = Formatting.Indented;
 
@@ -89,6 +90,10 @@ namespace ZenvaRen.Business
             }
             catch (Exception ex)
             {
+                if (xmlTextWriter != null)
+                {
+                    xmlTextWriter.Close();
+                }
                 throw ex;
             }
         }
@@ -221,6 +226,7 @@ namespace ZenvaRen.Business
         //保存回收站的图片
         public static void SaveRecycleImage(Dictionary<string, string> recycleDic)
         {
+            XmlTextWriter xmlTextWriter = null;
             try
             {
                 string recycleFilePath = GraphScriptPara.Instance.EditFilePath + "\\" + "RecycleImages\\" + "Recycle";
@@ -230,7 +236,7 @@ namespace ZenvaRen.Business
                     File.Delete(recycleFilePath);
                 }
 
-                XmlTextWriter xmlTextWriter = new XmlTextWriter(recycleFilePath, null);//创建XmlTextWriter的新实例
+                xmlTextWriter = new XmlTextWriter(recycleFilePath, null);//创建XmlTextWriter的新实例
 
                 xmlTextWriter.Formatting = Formatting.Indented;
 
@@ -259,6 +265,10 @@ namespace ZenvaRen.Business
             }
             catch (Exception ex)
             {
+                if (xmlTextWriter != null)
+                {
+                    xmlTextWriter.Close();
+                }
                 throw ex;
             }
         }
@@ -311,6 +321,7 @@ namespace ZenvaRen.Business
         //保存配置文件
         public static void SaveConfigParaToXml(string configParaFile)
         {
+            XmlTextWriter xmlTextWriter = null;
             try
             {
                 if (File.Exists(configParaFile))//文件已经存在则删除
@@ -323,7 +334,7 @@ namespace ZenvaRen.Business
                     Directory.CreateDirectory(Path.GetDirectoryName(configParaFile));
                 }
 
-                XmlTextWriter xmlTextWriter = new XmlTextWriter(configParaFile, null);//创建XmlTextWriter的新实例
+                xmlTextWriter = new XmlTextWriter(configParaFile, null);//创建XmlTextWriter的新实例
 
                 xmlTextWriter.Formatting = Formatting.Indented;
 
@@ -353,6 +364,10 @@ namespace ZenvaRen.Business
             }
             catch (Exception ex)
             {
+                if (xmlTextWriter != null)
+                {
+                    xmlTextWriter.Close();
+                }
                 throw ex;
             }
         }

@@ -41,6 +41,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = postByte.Length;
                 Stream postStream = request.GetRequestStream();   //发送数据
                 postStream.Write(postByte, 0, postByte.Length);
+                postStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
@@ -72,6 +73,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = postByte.Length;
                 Stream postStream = request.GetRequestStream();   //发送数据
                 postStream.Write(postByte, 0, postByte.Length);
+                postStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
@@ -110,6 +112,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = postByte.Length;
                 Stream postStream = request.GetRequestStream();   //发送数据
                 postStream.Write(postByte, 0, postByte.Length);
+                postStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
@@ -221,6 +224,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = postByte.Length;
                 Stream postStream = request.GetRequestStream();   //发送数据
                 postStream.Write(postByte, 0, postByte.Length);
+                postStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
@@ -348,13 +352,14 @@ namespace ZenvaRen.Business
         {
             //生成XML文件
 
+            XmlTextWriter writer = null;
             try
             {
                 if (File.Exists(movieShowScriptPath))
                 {
                     File.Delete(movieShowScriptPath);
                 }
-                XmlTextWriter writer = new XmlTextWriter(movieShowScriptPath, null);
+                writer = new XmlTextWriter(movieShowScriptPath, null);
                 writer.Formatting = Formatting.Indented;
                 writer.WriteStartElement("GraphEditorScript");
 
@@ -374,6 +379,10 @@ namespace ZenvaRen.Business
             }
             catch (Exception e)
             {
+                if (writer != null)
+                {
+                    writer.Close();
+                }
                 throw e;
             }
         }

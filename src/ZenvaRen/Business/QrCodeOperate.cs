@@ -44,6 +44,7 @@ namespace ZenvaRen.Business
             Graphics graphics = Graphics.FromImage(imgBack);
             graphics.DrawImage(imgBack, 0, 0, imgBack.Width, imgBack.Height);
             graphics.DrawImage(destImg, (imgBack.Width / 2) - (destImg.Width / 2), (imgBack.Width / 2) - (destImg.Width / 2), destImg.Width, destImg.Height);
+            graphics.Dispose();
             GC.Collect();
             return imgBack;
         }
@@ -59,9 +60,9 @@ namespace ZenvaRen.Business
                 graphics.Dispose();
                 return image;
             }
-            catch
+            catch (Exception exception)
             {
-                return null;
+                throw exception;
             }
         }
 
@@ -90,6 +91,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytes.Length;
                 Stream requestStream = request.GetRequestStream();
                 requestStream.Write(bytes, 0, bytes.Length);
+                requestStream.Close();
                 HttpWebResponse response = (HttpWebResponse) request.GetResponse();
                 StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string jsonString = reader.ReadToEnd();
@@ -148,6 +150,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytes.Length;
                 Stream requestStream = request.GetRequestStream();
                 requestStream.Write(bytes, 0, bytes.Length);
+                requestStream.Close();
                 HttpWebResponse response = (HttpWebResponse) request.GetResponse();
                 StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string jsonString = reader.ReadToEnd();
@@ -277,6 +280,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytes.Length;
                 Stream requestStream = request.GetRequestStream();
                 requestStream.Write(bytes, 0, bytes.Length);
+                requestStream.Close();
                 HttpWebResponse response = (HttpWebResponse) request.GetResponse();
                 StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string jsonString = reader.ReadToEnd();
@@ -340,6 +344,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytes.Length;
                 Stream requestStream = request.GetRequestStream();
                 requestStream.Write(bytes, 0, bytes.Length);
+                requestStream.Close();
                 HttpWebResponse response = (HttpWebResponse) request.GetResponse();
                 StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string jsonString = reader.ReadToEnd();

@@ -35,6 +35,7 @@ namespace ZenvaRen.Business
 
                 // 发送请求
                 stream.Write(postdatabyte, 0, postdatabyte.Length);
+                stream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);

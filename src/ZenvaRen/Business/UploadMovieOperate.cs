@@ -94,6 +94,7 @@ namespace ZenvaRen.Business
                 Stream stream = webRequest.GetRequestStream();
                 //写入请求流 
                 stream.Write(buf, 0, buf.Length);
+                stream.Close();
 
                 //读取返回消息
                 HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
@@ -191,13 +192,12 @@ namespace ZenvaRen.Business
                         byte[] formattedTextValueItemBytes = Encoding.UTF8.GetBytes(formattedTextValueItem);
                         memoryStream.Write(formattedTextValueItemBytes, 0, formattedTextValueItemBytes.Length);
                     }
-                    memoryStream.Write(boundarybytes, 0, boundarybytes.Length);
                 }
 
                 if (files != null)
                 {
                     //这里为第二部分 定义上传的文件信息和内容分割线
-                    string headerTemplate = "Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\n Content-Type: application/octet-stream\r\n\r\n";
+                    string headerTemplate = "Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\nContent-Type: application/octet-stream\r\n\r\n";
 
                     //遍历集合信息，拼接字符流
                     foreach (UploadFile file in files)
@@ -206,12 +206,15 @@ namespace ZenvaRen.Business
                         string headerItem = string.Format(headerTemplate, file.Name, file.Filename);
 
                         byte[] headerItemBytes = Encoding.UTF8.GetBytes(headerItem);
+                        memoryStream.Write(boundarybytes, 0, boundarybytes.Length);
                         memoryStream.Write(headerItemBytes, 0, headerItemBytes.Length);
 
                         memoryStream.Write(file.Data, 0, file.Data.Length);
-                        memoryStream.Write(boundarybytes, 0, boundarybytes.Length);
                     }
                 }
+                //结束分隔符
+                byte[] endBoundaryBytes = Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
+                memoryStream.Write(endBoundaryBytes, 0, endBoundaryBytes.Length);
                 //赋值
                 webRequest.ContentLength = memoryStream.Length;
 
@@ -311,6 +314,7 @@ namespace ZenvaRen.Business
                 Stream stream = webRequest.GetRequestStream();
                 //写入请求流 
                 stream.Write(buf, 0, buf.Length);
+                stream.Close();
 
                 //读取返回消息
                 HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
@@ -370,6 +374,7 @@ namespace ZenvaRen.Business
         /// </summary>
         public static void SaveUploadMovieFileInforToXml()
         {
+            XmlTextWriter textWriter = null;
             try
             {
                 if (File.Exists(UploadMovieFileInforPath))
@@ -377,7 +382,7 @@ namespace ZenvaRen.Business
                     File.Delete(UploadMovieFileInforPath);
                 }
 
-                XmlTextWriter textWriter = new XmlTextWriter(UploadMovieFileInforPath, null);
+                textWriter = new XmlTextWriter(UploadMovieFileInforPath, null);
                 textWriter.Formatting = Formatting.Indented;
                 textWriter.WriteStartElement("GraphUploadMovieFilePara");
                 textWriter.WriteStartElement("UploadMovieFileContent");
@@ -393,6 +398,10 @@ namespace ZenvaRen.Business
             }
             catch (Exception ex)
             {
+                if (textWriter != null)
+                {
+                    textWriter.Close();
+                }
                 throw ex;
             }
         }
@@ -468,6 +477,7 @@ namespace ZenvaRen.Business
         /// <param name="graphInfoDic">上传脚本，key图片完整地址，value收集的文字脚本</param>
         public static void SaveUploadScript(Dictionary<string, string> graphInfoDic)
         {
+            XmlTextWriter textWriter = null;
             try
             {
                 if (File.Exists(UploadMovieScriptInforPath))
@@ -475,7 +485,7 @@ namespace ZenvaRen.Business
                     File.Delete(UploadMovieScriptInforPath);
                 }
 
-                XmlTextWriter textWriter = new XmlTextWriter(UploadMovieScriptInforPath, null);
+                textWriter = new XmlTextWriter(UploadMovieScriptInforPath, null);
                 textWriter.Formatting = Formatting.Indented;
                 textWriter.WriteStartElement("UploadMovieScript");
                 textWriter.WriteStartElement("ScriptContent");
@@ -494,6 +504,10 @@ namespace ZenvaRen.Business
             }
             catch (Exception ex)
             {
+                if (textWriter != null)
+                {
+                    textWriter.Close();
+                }
                 throw ex;
             }
         }
@@ -595,6 +609,7 @@ namespace ZenvaRen.Business
 
                 //写入请求流 
                 stream.Write(buf, 0, buf.Length);
+                stream.Close();
 
                 //读取返回消息
                 HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
@@ -657,9 +672,10 @@ namespace ZenvaRen.Business
         /// <param name="logSavePath">保存路径</param>
         public static void SaveTransInforLog(Dictionary<string, QiniuTransImageInfor> transInforDic, string logSavePath)
         {
+            XmlTextWriter textWriter = null;
             try
             {
-                XmlTextWriter textWriter = new XmlTextWriter(logSavePath, null);
+                textWriter = new XmlTextWriter(logSavePath, null);
                 textWriter.Formatting = Formatting.Indented;
                 textWriter.WriteStartElement("QiNiuTransInforLog");
                 foreach (string imgIndex in transInforDic.Keys)
@@ -675,6 +691,10 @@ namespace ZenvaRen.Business
             }
             catch (Exception ex)
             {
+                if (textWriter != null)
+                {
+                    textWriter.Close();
+                }
                 throw ex;
             }
         }

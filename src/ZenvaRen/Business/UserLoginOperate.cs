@@ -46,6 +46,7 @@ namespace ZenvaRen.Business
                 //提交请求
                 Stream PostData = HttpWReq.GetRequestStream();
                 PostData.Write(bytes, 0, bytes.Length);
+                PostData.Close();
 
                 //接收
                 HttpWebResponse HttpWResp = (HttpWebResponse)HttpWReq.GetResponse();
@@ -291,6 +292,7 @@ namespace ZenvaRen.Business
                 //提交请求
                 Stream PostData = HttpWReq.GetRequestStream();
                 PostData.Write(bytes, 0, bytes.Length);
+                PostData.Close();
 
 
                 //接收并转换

@@ -85,6 +85,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -116,7 +117,7 @@ namespace ZenvaRen.Business
                     {
                         UserMovieFilePara.Instance.IsGetFileSuccess = false;
                         xnl = xe.GetElementsByTagName("desc");
-                        if (xnl[0].InnerText == "2")
+                        if (xnl[0].InnerText != "")
                         {
                             XmlNodeList xnl2 = xe.GetElementsByTagName("desc");
                             UserMovieFilePara.Instance.DescInfor = xnl2[0].InnerText;
@@ -268,7 +269,7 @@ namespace ZenvaRen.Business
             }
             catch (Exception eX)
             {
-                return userMovieFileDic;
+                throw eX;
             }
         }
         /**************2015-7-24 获取用户影片信息*************/
@@ -328,6 +329,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -402,6 +404,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -476,6 +479,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -549,6 +553,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -580,7 +585,7 @@ namespace ZenvaRen.Business
                     {
                         DbSearchPara.Instance.IsGetFileSuccess = false;
                         xnl = xe.GetElementsByTagName("desc");
-                        if (xnl[0].InnerText == "2")
+                        if (xnl[0].InnerText != "")
                         {
                             XmlNodeList xnl2 = xe.GetElementsByTagName("desc");
                             DbSearchPara.Instance.DescInfor = xnl2[0].InnerText;
@@ -627,7 +632,7 @@ namespace ZenvaRen.Business
             }
             catch (Exception ex)
             {
-                return dbSearchInforDic;
+                throw ex;
             }
         }
         /*******************2015-10-22 继续使用豆瓣进行电影搜索***********************/
@@ -655,6 +660,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -688,7 +694,7 @@ namespace ZenvaRen.Business
                     {
                         DbSearchPara.Instance.IsGetFileSuccess = false;
                         xnl = xe.GetElementsByTagName("desc");
-                        if (xnl[0].InnerText == "2")
+                        if (xnl[0].InnerText != "")
                         {
                             XmlNodeList xnl2 = xe.GetElementsByTagName("desc");
                             DbSearchPara.Instance.DescInfor = xnl2[0].InnerText;
@@ -834,6 +840,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -903,6 +910,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -971,6 +979,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -1037,6 +1046,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -1088,7 +1098,7 @@ namespace ZenvaRen.Business
             }
             catch (Exception ex)
             {
-                return userMovieFileNumDic;
+                throw ex;
             }
         }
 
@@ -1116,6 +1126,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -1147,7 +1158,7 @@ namespace ZenvaRen.Business
                     {
                         UserMovieFilePara.Instance.IsGetFileSuccess = false;
                         xnl = xe.GetElementsByTagName("desc");
-                        if (xnl[0].InnerText == "2")
+                        if (xnl[0].InnerText != "")
                         {
                             XmlNodeList xnl2 = xe.GetElementsByTagName("desc");
                             UserMovieFilePara.Instance.DescInfor = xnl2[0].InnerText;
@@ -1232,7 +1243,7 @@ namespace ZenvaRen.Business
             }
             catch (Exception ex)
             {
-                return userMovieInfor;
+                throw ex;
             }
         }
 
@@ -1292,6 +1303,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -1359,6 +1371,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
@@ -1405,7 +1418,7 @@ namespace ZenvaRen.Business
             }
             catch (Exception ex)
             {
-                return offlineFileInfor;
+                throw ex;
             }
         }
 
@@ -1433,6 +1446,7 @@ namespace ZenvaRen.Business
                 request.ContentLength = bytePost.Length;
                 Stream myRequestStream = request.GetRequestStream();
                 myRequestStream.Write(bytePost, 0, bytePost.Length);     //写入参数
+                myRequestStream.Close();
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
