@@ -133,11 +133,15 @@ namespace ZenvaRenServer
             return answer is string ? (string)answer : ((JObject)answer).ToString(Newtonsoft.Json.Formatting.None);
         }
 
-        // 库发出的 multipart：先是各字段，再是各文件，每段以 "\r\n--boundary\r\n" 分开，没有结束分隔
+        // 库发出的 multipart：先是各字段，再是各文件，每段前是 "\r\n--boundary\r\n"，以 "\r\n--boundary--" 结束；没有结束分隔的不完整，不读
         private NameValueCollection ReadMultipart(byte[] body, string boundary)
         {
             NameValueCollection form = new NameValueCollection();
             byte[] separator = Encoding.ASCII.GetBytes("\r\n--" + boundary);
+            if (IndexOf(body, Encoding.ASCII.GetBytes("\r\n--" + boundary + "--"), 0) < 0)
+            {
+                return form;
+            }
             int start = 0;
             while (start <= body.Length)
             {

@@ -28,6 +28,7 @@ namespace ZenvaRen.Business
                 httpWebRequest.ContentLength = bs.Length;
                 Stream reqStream = httpWebRequest.GetRequestStream();
                 reqStream.Write(bs, 0, bs.Length);
+                reqStream.Close();
                 HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string resultStr = sr.ReadToEnd();
@@ -94,7 +95,7 @@ namespace ZenvaRen.Business
             }
             catch (Exception ex)
             {
-                return skinResourceDic;
+                throw ex;
             }
         }
     }

@@ -35,6 +35,7 @@ namespace ZenvaRen.Business
                 httpWebRequest.ContentLength = bs.Length;
                 Stream reqStream = httpWebRequest.GetRequestStream();
                 reqStream.Write(bs, 0, bs.Length);
+                reqStream.Close();
                 HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string resultStr = sr.ReadToEnd();
@@ -92,6 +93,7 @@ namespace ZenvaRen.Business
                 httpWebRequest.ContentLength = bs.Length;
                 Stream reqStream = httpWebRequest.GetRequestStream();
                 reqStream.Write(bs, 0, bs.Length);
+                reqStream.Close();
                 HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string resultStr = sr.ReadToEnd();
@@ -150,6 +152,7 @@ namespace ZenvaRen.Business
                 httpWebRequest.ContentLength = bs.Length;
                 Stream reqStream = httpWebRequest.GetRequestStream();
                 reqStream.Write(bs, 0, bs.Length);
+                reqStream.Close();
                 HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string resultStr = sr.ReadToEnd();
@@ -210,6 +213,7 @@ namespace ZenvaRen.Business
                 httpWebRequest.ContentLength = bs.Length;
                 Stream reqStream = httpWebRequest.GetRequestStream();
                 reqStream.Write(bs, 0, bs.Length);
+                reqStream.Close();
                 HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string resultStr = sr.ReadToEnd();
@@ -282,22 +286,24 @@ namespace ZenvaRen.Business
                         byte[] formitembytes = System.Text.Encoding.UTF8.GetBytes(formitem);
                         stream.Write(formitembytes, 0, formitembytes.Length);
                     }
-                    stream.Write(boundarybytes, 0, boundarybytes.Length);
                 }
 
                 //文件数据
                 if (files != null)
                 {
-                    string headerTemplate = "Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\n Content-Type: application/octet-stream\r\n\r\n";
+                    string headerTemplate = "Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\nContent-Type: application/octet-stream\r\n\r\n";
                     foreach (UploadFile file in files)
                     {
                         string header = string.Format(headerTemplate, file.Name, file.Filename);
                         byte[] headerbytes = System.Text.Encoding.UTF8.GetBytes(header);
+                        stream.Write(boundarybytes, 0, boundarybytes.Length);
                         stream.Write(headerbytes, 0, headerbytes.Length);
                         stream.Write(file.Data, 0, file.Data.Length);
-                        stream.Write(boundarybytes, 0, boundarybytes.Length);
                     }
                 }
+                //结束分隔符
+                byte[] endBoundaryBytes = Encoding.ASCII.GetBytes("\r\n--" + boundaryValue + "--\r\n");
+                stream.Write(endBoundaryBytes, 0, endBoundaryBytes.Length);
                 httpWebRequest.ContentLength = stream.Length;
 
                 //发送请求
@@ -369,6 +375,7 @@ namespace ZenvaRen.Business
                 httpWebRequest.ContentLength = bs.Length;
                 Stream reqStream = httpWebRequest.GetRequestStream();
                 reqStream.Write(bs, 0, bs.Length);
+                reqStream.Close();
                 HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string resultStr = sr.ReadToEnd();
@@ -430,6 +437,7 @@ namespace ZenvaRen.Business
 
                 Stream reqStream = httpWebRequest.GetRequestStream();
                 reqStream.Write(bs, 0, bs.Length);
+                reqStream.Close();
                 HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string resultStr = sr.ReadToEnd();
